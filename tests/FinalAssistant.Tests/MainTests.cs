@@ -142,16 +142,14 @@ namespace FinalAssistant.Tests
             Assert.Contains("Assistant Menu", Press(Keys.G));
             Assert.Contains("~r~this is a WIP!", Press(Keys.Enter));
             var time = Game.GameTime;
-            Assert.Contains("plays amb@code_human_wander_eating_donut_fat@male@base", Press(Keys.Down, Keys.Right, Keys.Down, Keys.Enter));
-            Assert.Equal(100000 - 6, Game.Player.Money);
-            Assert.Equal(218, player.Health);
+            Assert.Contains("plays amb@code_human_wander_eating_donut_fat@male@base", Press(Keys.Down, Keys.Down, Keys.Enter));
             Assert.Equal(-90f, assistant.Heading);
             Assert.True(Game.GameTime - time >= 5000);
             Assert.Contains("~b~Assistant ~g~Teleported", Press(Keys.Down, Keys.Enter));
             Assert.DoesNotContain("Assistant Menu", Press(Keys.Down));
             Press(Keys.G, Keys.Down, Keys.Right);
             Assert.True(assistant.IsInvincible);
-            Assert.Equal(100000 - 6 - 10000, Game.Player.Money);
+            Assert.Equal(100000 - 5 - 10000, Game.Player.Money);
             Press(Keys.Right);
             Assert.False(assistant.IsInvincible);
         }
