@@ -229,6 +229,10 @@ namespace PersonalAssistant
                 switch (index)
                 {
                     case 0:
+                        if (isActive)
+                        {
+                            break;
+                        }
                         isActive = true;
                         if (doRand == false)
                         {
@@ -361,6 +365,10 @@ namespace PersonalAssistant
                     {
                         case 1:
                             assistant = World.GetClosestPed(Game.Player.Character.Position, 10.0f);
+                            if (assistant == null)
+                            {
+                                break;
+                            }
                             UI.Notify("This ped (~g~" + assistant.Gender + "~w~) can be hired as an assistant for $5000");
                             UI.Notify("Hire Assistant? (Y/N)");
                             streetBuyActive = true;
@@ -446,7 +454,7 @@ namespace PersonalAssistant
                     isActive = false;
                 }
 
-                if (waiting == false)
+                if (waiting == false && Game.Player.Character.IsInVehicle() == false)
                 {
                     assistant.Task.GoTo(Game.Player.Character.GetOffsetInWorldCoords(new Vector3(0.0f, 2.0f, 0.0f)), true);
                     assistant.AlwaysKeepTask = true;

@@ -102,6 +102,9 @@ namespace FinalAssistant.Tests
             Assert.Contains("Screen fades out", Press(Keys.Up, Keys.Enter));
             Assert.Equal(587703123, World.Peds.Last().Model.Hash);
             Assert.DoesNotContain("Hire Menu", Press(Keys.Down));
+            var peds = World.Peds.Count;
+            Press(Keys.E, Keys.Enter);
+            Assert.Equal(peds, World.Peds.Count);
         }
 
         [Fact]
@@ -197,6 +200,7 @@ namespace FinalAssistant.Tests
         [Fact]
         public void J6_StreetHireRefusedAndDeclined()
         {
+            Assert.Empty(PressKUntil("Script error"));
             World.CreateRandomPed(player.GetOffsetInWorldCoords(new Vector3(0f, 5f, 0f)));
             Assert.NotEmpty(PressKUntil("This ped does not want to be an assistant."));
             Assert.NotEmpty(PressKUntil("Hire Assistant? (Y/N)"));
