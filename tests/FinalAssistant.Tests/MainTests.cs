@@ -58,7 +58,7 @@ namespace FinalAssistant.Tests
         }
 
         [Fact]
-        public void J1_LoadShowsShopAndReadsKeys()
+        public void LoadShowsShopAndReadsKeys()
         {
             Assert.Contains("Welcome To Merryweather's Personal Assistants", output.ToString());
             Assert.DoesNotContain("error loading", output.ToString());
@@ -68,7 +68,7 @@ namespace FinalAssistant.Tests
         }
 
         [Fact]
-        public void J1_KeyThatIsNoKeyGivesTheErrorNotification()
+        public void KeyThatIsNoKeyGivesTheErrorNotification()
         {
             var shipped = File.ReadAllText("scripts/PersonalAssistant.ini");
             try
@@ -84,7 +84,7 @@ namespace FinalAssistant.Tests
         }
 
         [Fact]
-        public void J2_ShopPrompt()
+        public void ShopPrompt()
         {
             player.Position = new Vector3(-434f, -1721f, 18.4f);
             Assert.Contains("Press ~o~E~w~ to hire a new Assistant", Press(Keys.None));
@@ -93,7 +93,7 @@ namespace FinalAssistant.Tests
         }
 
         [Fact]
-        public void J3_HireAtShop()
+        public void HireMenuAtShop()
         {
             Assert.DoesNotContain("Hire Menu", Press(Keys.E));
             player.Position = new Vector3(-434f, -1722f, 18.4f);
@@ -108,7 +108,7 @@ namespace FinalAssistant.Tests
         }
 
         [Fact]
-        public void J3_RandomModel()
+        public void RandomModel()
         {
             player.Position = new Vector3(-434f, -1722f, 18.4f);
             Press(Keys.E, Keys.Down);
@@ -118,7 +118,7 @@ namespace FinalAssistant.Tests
         }
 
         [Fact]
-        public void J4_AssistantAtWork()
+        public void AssistantAtWork()
         {
             var assistant = HireAtShop();
             player.RelationshipGroup = 7;
@@ -138,7 +138,7 @@ namespace FinalAssistant.Tests
         }
 
         [Fact]
-        public void J5_AssistantMenu()
+        public void AssistantMenu()
         {
             var assistant = HireAtShop();
             player.Heading = 90f;
@@ -158,7 +158,7 @@ namespace FinalAssistant.Tests
         }
 
         [Fact]
-        public void J5_EachFoodsPriceAndHealth()
+        public void EachFoodsPriceAndHealth()
         {
             HireAtShop();
             Press(Keys.G, Keys.Down);
@@ -177,7 +177,7 @@ namespace FinalAssistant.Tests
         }
 
         [Fact]
-        public void J5_BuyFoodWithAssistantNotInFront()
+        public void BuyFoodWithAssistantNotInFront()
         {
             HireAtShop();
             Press(Keys.G, Keys.Down, Keys.Down);
@@ -187,7 +187,7 @@ namespace FinalAssistant.Tests
         }
 
         [Fact]
-        public void J6_HireOnStreet()
+        public void HireOnStreet()
         {
             var ped = World.CreateRandomPed(player.GetOffsetInWorldCoords(new Vector3(0f, 5f, 0f)));
             Assert.Contains("can be hired as an assistant for $5000", PressKUntil("Hire Assistant? (Y/N)"));
@@ -198,7 +198,7 @@ namespace FinalAssistant.Tests
         }
 
         [Fact]
-        public void J6_StreetHireRefusedAndDeclined()
+        public void StreetHireRefusedAndDeclined()
         {
             Assert.Empty(PressKUntil("Script error"));
             World.CreateRandomPed(player.GetOffsetInWorldCoords(new Vector3(0f, 5f, 0f)));
